@@ -13,12 +13,9 @@ using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using DevExpress.Utils;
-using DevExpress.Web;
 using DevExpress.Web.Data;
 using DevExpress.Web.ASPxGridView;
 using DevExpress.Web.ASPxEditors;
-using DevExpress.Web.ASPxPager;
-using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxGridView.Export;
 
 namespace Frame.Global

@@ -10,8 +10,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Data.Linq;
 using DevExpress.Data.Linq;
-using DevExpress.Data.Linq.Helpers;
-using DevExpress.Web;
 using DevExpress.Web.Data;
 using DevExpress.Web.ASPxGridView;
 using Frame.Global;

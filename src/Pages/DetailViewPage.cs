@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using DevExpress.Web;
 using DevExpress.Web.ASPxRoundPanel;
 using DevExpress.Web.ASPxEditors;
 using System.Linq.Expressions;

@@ -11,7 +11,6 @@ using Frame.Global;
 using Frame.Pages;
 using Frame;
 using DevExpress.Web.ASPxGridView;
-using DevExpress.Data.Filtering;
 using DevExpress.Data;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.Data;
