@@ -223,10 +223,9 @@ namespace Frame.Global
         public int Update(SqlTransaction pTr)
         {
             string strtablename = this.Tables[0].TableName;
-            pTr = GlobalRunParms.PubdataConncetion.BeginTransaction();
             bool blnIsUpdate = GlobalSqlHelper.UpdateByDataSet(UpdateSql,
                                 strtablename,
-                                this, GlobalRunParms.PubdataConncetion, pTr);
+                                this, pTr.Connection, pTr);
             return 0;
         }
 
