@@ -47,25 +47,38 @@ namespace Frame.Tests
                 Assert.Equal(ConnectionState.Open, connection.State);
             }
 
-            Setting("systemname", "演示系统");
-            Setting("webpath", "/frame/");
-            Setting("Enabletrace", "On");
-            Assert.Equal("演示系统", GlobalRunParms.SystemName);
-            Assert.Equal("演示系统", GlobalFunctions.GetSysinfo("systemname"));
-            Assert.Equal("/frame/", GlobalRunParms.WebPath);
-            Assert.Equal("/frame/main.aspx", GlobalRunParms.MainPagePath);
-            Assert.Equal("/frame/error.aspx", GlobalRunParms.ErrorPagePath);
-            Assert.True(GlobalRunParms.EnableTrace);
-
-            Setting("Enabletrace", "on");
-            Assert.False(GlobalRunParms.EnableTrace);
-            Setting("webpath", null);
-            Assert.Equal("无法定位网站路径！请联系管理员！", Assert.Throws<Exception>(() => GlobalRunParms.ErrorPagePath).Message);
-
-            using (DataContext context = GlobalRunParms.GetDefaultDataContext())
+            // The example's settings rows are put back afterwards.
+            DataTable saved = GlobalSqlHelper.ExecuteSQLToDataTable("select xm, sm from sm_sysinfo");
+            try
             {
-                SysInfo row = context.GetTable<SysInfo>().Where(s => s.xm == "systemname").Single();
-                Assert.Equal("演示系统", row.sm);
+                Setting("systemname", "演示系统");
+                Setting("webpath", "/frame/");
+                Setting("Enabletrace", "On");
+                Assert.Equal("演示系统", GlobalRunParms.SystemName);
+                Assert.Equal("演示系统", GlobalFunctions.GetSysinfo("systemname"));
+                Assert.Equal("/frame/", GlobalRunParms.WebPath);
+                Assert.Equal("/frame/main.aspx", GlobalRunParms.MainPagePath);
+                Assert.Equal("/frame/error.aspx", GlobalRunParms.ErrorPagePath);
+                Assert.True(GlobalRunParms.EnableTrace);
+
+                Setting("Enabletrace", "on");
+                Assert.False(GlobalRunParms.EnableTrace);
+                Setting("webpath", null);
+                Assert.Equal("无法定位网站路径！请联系管理员！", Assert.Throws<Exception>(() => GlobalRunParms.ErrorPagePath).Message);
+
+                using (DataContext context = GlobalRunParms.GetDefaultDataContext())
+                {
+                    SysInfo row = context.GetTable<SysInfo>().Where(s => s.xm == "systemname").Single();
+                    Assert.Equal("演示系统", row.sm);
+                }
+            }
+            finally
+            {
+                GlobalSqlHelper.ExecuteSQL("delete from sm_sysinfo");
+                foreach (DataRow row in saved.Rows)
+                {
+                    GlobalSqlHelper.ExcuteSQLScalar("insert into sm_sysinfo (xm, sm) values (@xm, @sm)", new SqlParameter("@xm", row["xm"]), new SqlParameter("@sm", row["sm"]));
+                }
             }
         }
 

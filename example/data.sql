@@ -1,0 +1,18 @@
+-- The example's data, run by the SQL Server stand-in after src/schema.sql.
+CREATE TABLE ex_users (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    name nvarchar(50) NOT NULL,
+    password nvarchar(50) NOT NULL,
+    isadmin bit NOT NULL,
+    typename nvarchar(20) NULL,
+    actions nvarchar(200) NULL
+)
+GO
+-- Passwords (MD5): admin / admin123, clerk / clerk123. The clerk may use action 100.
+INSERT INTO ex_users (name, password, isadmin, typename, actions) VALUES ('admin', '0192023a7bbd73250516f069df18b500', 1, '管理员', '')
+INSERT INTO ex_users (name, password, isadmin, typename, actions) VALUES ('clerk', 'ad4ac7fa40b0af2bae7374c57173f26c', 0, '职员', '100')
+GO
+INSERT INTO sm_sysinfo (xm, sm) VALUES ('systemname', 'Frame 示例')
+INSERT INTO sm_sysinfo (xm, sm) VALUES ('webpath', '/')
+INSERT INTO sm_sysinfo (xm, sm) VALUES ('Enabletrace', 'Off')
+GO
