@@ -16,3 +16,30 @@ INSERT INTO sm_sysinfo (xm, sm) VALUES ('systemname', 'Frame 示例')
 INSERT INTO sm_sysinfo (xm, sm) VALUES ('webpath', '/')
 INSERT INTO sm_sysinfo (xm, sm) VALUES ('Enabletrace', 'Off')
 GO
+CREATE TABLE ex_kinds (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    name nvarchar(50) NOT NULL
+)
+GO
+CREATE TABLE ex_goods (
+    id int NOT NULL PRIMARY KEY,
+    name nvarchar(50) NOT NULL,
+    kind int NULL,
+    price decimal(10,2) NULL,
+    qty int NULL,
+    active bit NULL
+)
+GO
+-- The counter row that the input page takes new goods ids from.
+CREATE TABLE ex_maxid (
+    xm nvarchar(50) NOT NULL PRIMARY KEY,
+    maxid int NOT NULL
+)
+GO
+INSERT INTO ex_kinds (name) VALUES ('食品')
+INSERT INTO ex_kinds (name) VALUES ('文具')
+INSERT INTO ex_goods (id, name, kind, price, qty, active) VALUES (1, '苹果', 1, 5.50, 100, 1)
+INSERT INTO ex_goods (id, name, kind, price, qty, active) VALUES (2, '铅笔', 2, 1.20, 0, 1)
+INSERT INTO ex_goods (id, name, kind, price, qty, active) VALUES (3, '面包', 1, 8.00, 20, 0)
+INSERT INTO ex_maxid (xm, maxid) VALUES ('ex_goods', 3)
+GO

@@ -9,6 +9,9 @@
     <ul>
         <li><a href="sysinfo.aspx">系统设置</a></li>
         <li><a href="log.aspx">操作日志</a></li>
+        <li><a href="query.aspx">商品查询</a></li>
+        <li><a href="input.aspx">商品录入</a></li>
+        <li><a href="kinds.aspx">商品类别</a></li>
         <li><a href="users.aspx">用户</a></li>
     </ul>
 </body>

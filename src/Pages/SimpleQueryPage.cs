@@ -290,9 +290,7 @@ namespace Frame.Pages
                         agvExporter.WritePdf(stream);
                         break;
                 }
-                // GetBuffer returns the whole internal buffer, which can be longer than
-                // stream.Length, so the bytes sent may include unused trailing zeros.
-                byte[] bytes = stream.GetBuffer();
+                byte[] bytes = stream.ToArray();
 
                 string headerValue = (saveAs) ? "attachment" : "inline";
 
