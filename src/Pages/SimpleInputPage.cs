@@ -373,24 +373,24 @@ namespace Frame.Pages
             if (this.gridView_BeforeRowUpdating(e))
             {
                 DataTable mainDt = this.mQueryDs.Tables[0];
-                DataRow mainDr = mainDt.NewRow();
-                //原系统性能测试点 对比后的优化
-                DateTime oriTime1 = DateTime.Now;
-                for (int i = 0; i < 100000; i++)
+                DataRow mainDr = mainDt.Rows.Find(e.Keys[0]);
+                IDictionaryEnumerator myEnumerator = e.NewValues.GetEnumerator();
+                myEnumerator.Reset();
+                while (myEnumerator.MoveNext())
+                    mainDr[myEnumerator.Key.ToString()] = myEnumerator.Value;
+                //更新Datatable
+                try
                 {
-                    mainDr = mainDt.Rows.Find(e.Keys[0]);
+                    this.mQueryDs.Update(this.SInputUpdateQuerySqlString);
                 }
-                DateTime oriTime2 = DateTime.Now;
-                for (int i = 0; i < 100000; i++)
+                catch (Exception err)
                 {
-                    IDictionaryEnumerator myEnumerator = e.NewValues.GetEnumerator();
-                    myEnumerator.Reset();
-                    while (myEnumerator.MoveNext())
-                        mainDr[myEnumerator.Key.ToString()] = myEnumerator.Value;
+                    this.mQueryDs.RejectChanges();
+                    throw err;
                 }
-                DateTime oriTime3 = DateTime.Now;
-                throw new Exception(String.Format("查询总时间：{0}秒 , 设值总时间：{1}秒",
-                   oriTime2.Subtract(oriTime1).TotalMilliseconds / 1000, oriTime3.Subtract(oriTime2).TotalMilliseconds / 1000));
+                this.gridView.CancelEdit();
+                e.Cancel = true;
+                this.SInputReQuery();
             }
             else//更新前检验失败
             {
@@ -430,11 +430,9 @@ namespace Frame.Pages
                                         (mMaxIDItemName ?? "").Replace("'", "''") + "'";
 
                         uDataSet newuds = new uDataSet(sqlsel);
-                        // This data set was built without a table name, so TheMainTableName is
-                        // empty here.
-                        if (newuds.Tables[newuds.TheMainTableName].Rows.Count > 0)
+                        if (newuds.Tables[0].Rows.Count > 0)
                         {
-                            DataRow theMaxIdRow = newuds.Tables[newuds.TheMainTableName].Rows[0];
+                            DataRow theMaxIdRow = newuds.Tables[0].Rows[0];
                             // The counter is raised by one and used as the new row's key, e.g. a
                             // stored maxid of 41 makes this row 42 and stores 42.
                             int maxId = theMaxIdRow.Field<int>("maxid") + 1;

@@ -92,9 +92,12 @@ namespace SqlServerStandIn
         public bool InTransaction { get; private set; }
 
         #region 事务
+        /// <summary>
+        /// 开始事务：与SQL Server一样，到第一次写时才加锁
+        /// </summary>
         public void Begin()
         {
-            Exec("BEGIN IMMEDIATE", null);
+            Exec("BEGIN", null);
             InTransaction = true;
             mSavepoints.Clear();
         }
