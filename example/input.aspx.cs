@@ -1,5 +1,5 @@
 using System;
-using DevExpress.Web.ASPxEditors;
+using DevExpress.Web.ASPxGridView;
 using DevExpress.Web.Data;
 using Frame.Global;
 using Frame.Pages;
@@ -62,6 +62,15 @@ namespace Example
             if (!IsPostBack)
             {
                 SQueryPolutateComboBoxColumn("kind", new[] { "食品", "文具" }, new[] { "1", "2" });
+            }
+        }
+
+        protected override void gridView_CellEditorInitializeBase(object sender, ASPxGridViewEditorEventArgs e)
+        {
+            // 新商品的数量默认为0
+            if (e.Column.FieldName == "qty" && e.Value == null)
+            {
+                e.Editor.Value = 0;
             }
         }
 

@@ -34,7 +34,7 @@ namespace Frame.Tests
             string name = "i" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int maxId = (int)GlobalSqlHelper.ExcuteSQLScalar("select maxid from ex_maxid where xm = 'ex_goods'");
             mAdmin.Get("input.aspx");
-            Assert.Contains("name=\"gridView$DXEditor_name\"", Grid("NEW"));
+            Assert.Contains("name=\"gridView$DXEditor_qty\" value=\"0\"", Grid("NEW"));
             string html = Grid("UPDATE", "name", name, "kind", "2", "price", "3.5", "qty", "7");
             Assert.Contains("<td>" + name + "</td><td style=\"text-align:center;\">文具</td><td>3.50</td><td>7</td>", html);
             Assert.Equal(maxId + 1, Goods("id", name));

@@ -36,7 +36,8 @@ namespace Frame.Tests
             try
             {
                 Assert.DoesNotContain(name, mAdmin.Get("query.aspx?cache=1").Html);
-                Assert.Contains(name, mAdmin.Post("ReQueryButton", "重新查询").Html);
+                Assert.Contains(name, mAdmin.Post("ReQueryButton", "重新查询", "KindBox", "2").Html);
+                Assert.Matches("<option value=\"2\" selected=\"selected\">\\s*文具", mAdmin.Html);
                 Assert.Contains(name, new Browser().SignIn("admin", "admin123").Get("query.aspx").Html);
             }
             finally
