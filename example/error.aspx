@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Example.ErrorPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>错误</title></head>
+<head runat="server"><meta charset="utf-8" /><title>错误</title></head>
 <body>
     <h1>错误</h1>
     <p id="errorDetail"><%= Server.HtmlEncode(Convert.ToString(Session["errorDetail"])) %></p>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Example.LoginPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>登录</title></head>
+<head runat="server"><meta charset="utf-8" /><title>登录</title></head>
 <body>
     <form id="form1" runat="server">
         <h1>登录</h1>

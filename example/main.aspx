@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Example.MainPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>主页</title></head>
+<head runat="server"><meta charset="utf-8" /><title>主页</title></head>
 <body>
     <h1><%= Server.HtmlEncode(Frame.Global.GlobalRunParms.SystemName) %></h1>
     <p>当前用户：<span id="user"><%= Server.HtmlEncode(Frame.BaseModel.FUser.Current.Name) %></span>（<%= Server.HtmlEncode(Frame.BaseModel.FUser.Current.UserTypeName) %>）

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Example.QueryPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>商品查询</title></head>
+<head runat="server"><meta charset="utf-8" /><title>商品查询</title></head>
 <body>
     <form id="form1" runat="server">
         <h1>商品查询</h1>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Example.SysinfoPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>系统设置</title></head>
+<head runat="server"><meta charset="utf-8" /><title>系统设置</title></head>
 <body>
     <h1>系统设置</h1>
     <form id="form1" runat="server"><asp:GridView ID="Rows" runat="server" /></form>
