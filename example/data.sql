@@ -43,3 +43,15 @@ INSERT INTO ex_goods (id, name, kind, price, qty, active) VALUES (2, '铅笔', 2
 INSERT INTO ex_goods (id, name, kind, price, qty, active) VALUES (3, '面包', 1, 8.00, 20, 0)
 INSERT INTO ex_maxid (xm, maxid) VALUES ('ex_goods', 3)
 GO
+CREATE TABLE ex_suppliers (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    name nvarchar(50) NOT NULL,
+    phone nvarchar(20) NULL,
+    credit decimal(10,2) NOT NULL,
+    active bit NOT NULL
+)
+GO
+INSERT INTO ex_suppliers (name, phone, credit, active) VALUES ('华联超市', '010-1111', 5000.00, 1)
+INSERT INTO ex_suppliers (name, phone, credit, active) VALUES ('文具批发', '010-2222', 800.00, 1)
+INSERT INTO ex_suppliers (name, phone, credit, active) VALUES ('旧供应商', '010-3333', 0, 0)
+GO

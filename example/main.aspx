@@ -12,6 +12,8 @@
         <li><a href="query.aspx">商品查询</a></li>
         <li><a href="input.aspx">商品录入</a></li>
         <li><a href="kinds.aspx">商品类别</a></li>
+        <li><a href="suppliers.aspx">供应商</a></li>
+        <li><a href="supplier_base.aspx">供应商基础信息</a></li>
         <li><a href="users.aspx">用户</a></li>
     </ul>
 </body>

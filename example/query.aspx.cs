@@ -18,15 +18,6 @@ namespace Example
         protected ASPxLabel ComboColumns;
         protected ASPxGridViewExporter Exporter;
 
-        static QueryPage()
-        {
-            // 网格绑定后每个组合框列引发一次，这里记下列名
-            GlobalFunctions.OnGlobalComboxColumnLoad += delegate(GlobalFunctions.GlobalComboxColumnEventArgs e)
-            {
-                HttpContext.Current.Items["comboColumns"] += e.Column.FieldName + ";";
-            };
-        }
-
         protected override string ActionID
         {
             get { return "101"; }

@@ -38,6 +38,9 @@ namespace Frame.Pages
                     if (DMPage != null)
                     {
                         m_Model = DMPage.Model;
+                        // The record was read by another DataContext; attached here before the
+                        // posted values reach it, its changes are what SubmitChanges writes.
+                        DataSession.GetTable<T>().Attach(m_Model);
                     }
                     else
                     {

@@ -37,7 +37,7 @@ namespace Frame.Pages
 
         private void DataMapping()
         {
-            using (SqlDataReader rdr = GlobalSqlHelper.GetSQLDataReader(QueryCommandString))
+            using (SqlDataReader rdr = GlobalSqlHelper.GetSQLDataReader(QueryCommandString, QueryParameters))
             {
                 if (rdr.Read())
                 {

@@ -75,29 +75,27 @@ namespace Frame.Pages
             }
         }
         /// <summary>
-        /// 数据表列 会进行缓存
+        /// 数据表列 每个请求由SInputDataSession读取一次 因此其中的实体都由它跟踪
         /// </summary>
         public virtual List<T> SInputDataTableList
         {
             get
             {
-                if (Cache["m_DataList"] == null)
+                if (m_DataList == null)
                 {
                     if (!string.IsNullOrEmpty(SInputQuerySQLString))//如果被重载了 使用重载的查询SQL来提供数据
                     {
-                        // The cache key is the fixed string "m_DataList" in the application-wide
-                        // Cache, so every page and every T share one entry; a second page reading
-                        // it with a different T fails the cast on the return line.
-                        Cache["m_DataList"] = SInputDataSession.ExecuteQuery<T>(SInputQuerySQLString, SInputSQLParams).Take(100000).ToList<T>();
+                        // The query refers to the values of SInputSQLParams in order as {0}, {1}...
+                        m_DataList = SInputDataSession.ExecuteQuery<T>(SInputQuerySQLString, (SInputSQLParams ?? new SqlParameter[0]).Select(p => p.Value).ToArray()).Take(100000).ToList<T>();
                     }
                     else//否则使用默认的查询来获得数据
                     {
                         // With no query text, the whole mapped table for T is read, still capped
                         // at 100000 rows.
-                        Cache["m_DataList"] = SInputDataSession.GetTable<T>().Take(100000).ToList<T>();
+                        m_DataList = SInputDataSession.GetTable<T>().Take(100000).ToList<T>();
                     }
                 }
-                return (List<T>)Cache["m_DataList"];
+                return m_DataList;
             }
         }
         /// <summary>
@@ -223,6 +221,35 @@ namespace Frame.Pages
         protected virtual void SQuerySetGridBeforeBind() { }
 
         /// <summary>
+        /// 页面加载 为网格绑定行事件与数据 首次进入时添加合计信息与命令列
+        /// </summary>
+        protected override void Page_Load(object sender, EventArgs e)
+        {
+            base.Page_Load(sender, e);
+
+            // Handlers are attached on every load because events do not survive between requests.
+            this.gridView.RowDeleting += new ASPxDataDeletingEventHandler(this.gridView_RowDeletingBase);
+            this.gridView.RowInserting += new ASPxDataInsertingEventHandler(gridView_RowInsertingBase);
+            this.gridView.RowUpdating += new ASPxDataUpdatingEventHandler(gridView_RowUpdatingBase);
+            this.SQuerySetGridBeforeBind();
+            this.gridView.DataSource = SInputDataTableList;
+            this.gridView.DataBind();
+            this.gridView.KeyFieldName = SInputGridKeyColumn;
+            if (!IsPostBack)
+            {
+                this.AddFootInfo();
+                if (mIsAddCommandColumn)
+                {
+                    this.AddCommadColumn();
+                }
+                if (SInputIsPopupEditForm)
+                {
+                    this.gridView.SettingsEditing.Mode = GridViewEditingMode.PopupEditForm;
+                }
+            }
+        }
+
+        /// <summary>
         /// 重查
         /// </summary>
         protected void SInputReQuery()
@@ -302,8 +329,8 @@ namespace Frame.Pages
                     PropertyInfo property = s.GetType().GetProperty(enumerators.Key.ToString());
                     property.SetValue(s, enumerators.Value, null);
                 }
-                // The new entity is inserted through the table but not added to the cached list,
-                // so it only appears after that list is rebuilt.
+                // The new entity is inserted through the table but not added to this request's
+                // list, so it appears when the list is read again on the next load.
                 SInputDataSession.GetTable<T>().InsertOnSubmit(s);
                 try
                 {
@@ -336,8 +363,6 @@ namespace Frame.Pages
                 // Here the key is read from e.Values, not e.Keys, so the grid must also include
                 // the key column among the row values; if no row matches, s is null.
                 T s = SInputDataTableList.Find(o => Convert.ToString(o.GetType().GetProperty(SInputGridKeyColumn).GetValue(o, null)) == Convert.ToString(e.Values[SInputGridKeyColumn]));
-                // The deleted entity stays in the cached list, so the grid can still show it after
-                // the requery.
                 SInputDataSession.GetTable<T>().DeleteOnSubmit(s);
                 try
                 {
@@ -347,6 +372,8 @@ namespace Frame.Pages
                 {
                     throw ex;
                 }
+                // The deleted entity is no longer tracked, so it leaves the list before the requery.
+                SInputDataTableList.Remove(s);
                 SInputReQuery();
             }
         }

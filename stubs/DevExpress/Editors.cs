@@ -105,6 +105,13 @@ namespace DevExpress.Web.ASPxEditors
     }
 
     /// <summary>
+    /// 文本框
+    /// </summary>
+    public class ASPxTextBox : ASPxEdit
+    {
+    }
+
+    /// <summary>
     /// 组合框：列表项随视图状态保存，值为选中项的值
     /// </summary>
     public class ASPxComboBox : ASPxEdit
