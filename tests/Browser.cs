@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -48,6 +49,15 @@ namespace Frame.Tests
                 body.Append(body.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value));
             }
             return Send(Address, body.ToString());
+        }
+
+        /// <summary>
+        /// A click on one of the grid's command buttons, with the edit form's field and value pairs.
+        /// </summary>
+        public string Grid(string argument, params string[] editors)
+        {
+            string[] fields = { "__EVENTTARGET", "gridView", "__EVENTARGUMENT", argument };
+            return Post(fields.Concat(editors.Select((v, i) => i % 2 == 0 ? "gridView$DXEditor_" + v : v)).ToArray()).Html;
         }
 
         public Browser SignIn(string name, string password)

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Frame.Global;
 using Xunit;
@@ -14,15 +13,6 @@ namespace Frame.Tests
     {
         private readonly Browser mAdmin = new Browser().SignIn("admin", "admin123");
 
-        /// <summary>
-        /// A click on one of the grid's command buttons, with the edit form's values.
-        /// </summary>
-        private string Grid(string argument, params string[] editors)
-        {
-            string[] fields = { "__EVENTTARGET", "gridView", "__EVENTARGUMENT", argument };
-            return mAdmin.Post(fields.Concat(editors.Select((v, i) => i % 2 == 0 ? "gridView$DXEditor_" + v : v)).ToArray()).Html;
-        }
-
         private static object Goods(string column, string name)
         {
             return GlobalSqlHelper.ExcuteSQLScalar("select " + column + " from ex_goods where name = @name", new SqlParameter("@name", name));
@@ -34,14 +24,14 @@ namespace Frame.Tests
             string name = "i" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int maxId = (int)GlobalSqlHelper.ExcuteSQLScalar("select maxid from ex_maxid where xm = 'ex_goods'");
             mAdmin.Get("input.aspx");
-            Assert.Contains("name=\"gridView$DXEditor_qty\" value=\"0\"", Grid("NEW"));
-            string html = Grid("UPDATE", "name", name, "kind", "2", "price", "3.5", "qty", "7");
+            Assert.Contains("name=\"gridView$DXEditor_qty\" value=\"0\"", mAdmin.Grid("NEW"));
+            string html = mAdmin.Grid("UPDATE", "name", name, "kind", "2", "price", "3.5", "qty", "7");
             Assert.Contains("<td>" + name + "</td><td style=\"text-align:center;\">文具</td><td>3.50</td><td>7</td>", html);
             Assert.Equal(maxId + 1, Goods("id", name));
             Assert.Equal(maxId + 1, GlobalSqlHelper.ExcuteSQLScalar("select maxid from ex_maxid where xm = 'ex_goods'"));
 
-            Grid("NEW");
-            Assert.DoesNotContain(name + "x", Grid("UPDATE", "name", name + "x", "kind", "1", "price", "1", "qty", "-1"));
+            mAdmin.Grid("NEW");
+            Assert.DoesNotContain(name + "x", mAdmin.Grid("UPDATE", "name", name + "x", "kind", "1", "price", "1", "qty", "-1"));
             Assert.Null(Goods("id", name + "x"));
         }
 
@@ -51,12 +41,12 @@ namespace Frame.Tests
             string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
             GlobalSqlHelper.ExcuteSQLScalar("insert into ex_goods (id, name, kind, price, qty) values (901, @name, 1, 2, 5)", new SqlParameter("@name", name));
             mAdmin.Get("input.aspx");
-            Assert.Contains("value=\"" + name + "\"", Grid("EDIT|901"));
-            Assert.Contains("<td>" + name + "</td><td style=\"text-align:center;\">食品</td><td>2.50</td><td>6</td>", Grid("UPDATE", "name", name, "kind", "1", "price", "2.5", "qty", "6"));
+            Assert.Contains("value=\"" + name + "\"", mAdmin.Grid("EDIT|901"));
+            Assert.Contains("<td>" + name + "</td><td style=\"text-align:center;\">食品</td><td>2.50</td><td>6</td>", mAdmin.Grid("UPDATE", "name", name, "kind", "1", "price", "2.5", "qty", "6"));
             Assert.Equal(6, Goods("qty", name));
 
-            Grid("EDIT|901");
-            Assert.Contains("更新失败！", Grid("UPDATE", "name", name, "kind", "1", "price", "2.5", "qty", "-3"));
+            mAdmin.Grid("EDIT|901");
+            Assert.Contains("更新失败！", mAdmin.Grid("UPDATE", "name", name, "kind", "1", "price", "2.5", "qty", "-3"));
             Assert.Equal(6, Goods("qty", name));
             GlobalSqlHelper.ExecuteSQL("delete from ex_goods where id = 901");
         }
@@ -67,12 +57,12 @@ namespace Frame.Tests
             string name = "d" + Guid.NewGuid().ToString("N").Substring(0, 8);
             GlobalSqlHelper.ExcuteSQLScalar("insert into ex_goods (id, name, qty) values (902, @name, 4)", new SqlParameter("@name", name));
             mAdmin.Get("input.aspx");
-            Assert.Contains(name, Grid("DELETE|902"));
+            Assert.Contains(name, mAdmin.Grid("DELETE|902"));
             Assert.Equal(902, Goods("id", name));
 
             GlobalSqlHelper.ExecuteSQL("update ex_goods set qty = 0 where id = 902");
             mAdmin.Get("input.aspx");
-            Assert.DoesNotContain(name, Grid("DELETE|902"));
+            Assert.DoesNotContain(name, mAdmin.Grid("DELETE|902"));
             Assert.Null(Goods("id", name));
         }
 
@@ -91,8 +81,8 @@ namespace Frame.Tests
             mAdmin.Get("kinds.aspx");
             Assert.Single(Regex.Matches(mAdmin.Post().Html, "NEW"));
             Assert.Contains("确实要进行删除？", mAdmin.Html);
-            Assert.Contains("class=\"dxgvPopupEditForm\"", Grid("NEW"));
-            Assert.Contains("<td>" + name + "</td>", Grid("UPDATE", "name", name));
+            Assert.Contains("class=\"dxgvPopupEditForm\"", mAdmin.Grid("NEW"));
+            Assert.Contains("<td>" + name + "</td>", mAdmin.Grid("UPDATE", "name", name));
             Assert.Equal(1, GlobalSqlHelper.ExcuteSQLScalar("select count(*) from ex_kinds where name = @name", new SqlParameter("@name", name)));
         }
     }

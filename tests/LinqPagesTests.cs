@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using System.Linq;
 using Frame.Global;
 using Xunit;
 
@@ -13,12 +12,6 @@ namespace Frame.Tests
     public class LinqPagesTests
     {
         private readonly Browser mAdmin = new Browser().SignIn("admin", "admin123");
-
-        private string Grid(string argument, params string[] editors)
-        {
-            string[] fields = { "__EVENTTARGET", "gridView", "__EVENTARGUMENT", argument };
-            return mAdmin.Post(fields.Concat(editors.Select((v, i) => i % 2 == 0 ? "gridView$DXEditor_" + v : v)).ToArray()).Html;
-        }
 
         private static int AddSupplier(string name, bool active)
         {
@@ -47,25 +40,25 @@ namespace Frame.Tests
             Assert.DoesNotContain("华联超市", mAdmin.Get("suppliers.aspx?mincredit=6000").Html);
             Assert.Contains("<td>" + name + "</td>", mAdmin.Get("suppliers.aspx?all=1").Html);
 
-            Grid("EDIT|" + id);
-            Assert.Contains("<td>" + name + "</td><td>2</td><td>150</td>", Grid("UPDATE", "id", id.ToString(), "name", name, "phone", "2", "credit", "150", "active", "False"));
+            mAdmin.Grid("EDIT|" + id);
+            Assert.Contains("<td>" + name + "</td><td>2</td><td>150</td>", mAdmin.Grid("UPDATE", "id", id.ToString(), "name", name, "phone", "2", "credit", "150", "active", "False"));
             Assert.Equal(150m, Supplier("credit", name));
-            Grid("EDIT|" + id);
-            Assert.Contains("更新失败！", Grid("UPDATE", "id", id.ToString(), "name", name, "phone", "2", "credit", "-1", "active", "False"));
+            mAdmin.Grid("EDIT|" + id);
+            Assert.Contains("更新失败！", mAdmin.Grid("UPDATE", "id", id.ToString(), "name", name, "phone", "2", "credit", "-1", "active", "False"));
             Assert.Equal(150m, Supplier("credit", name));
 
-            Grid("NEW");
-            Grid("UPDATE", "name", name + "n", "phone", "3", "credit", "10", "active", "True");
+            mAdmin.Grid("NEW");
+            mAdmin.Grid("UPDATE", "name", name + "n", "phone", "3", "credit", "10", "active", "True");
             Assert.Equal(10m, Supplier("credit", name + "n"));
             Assert.Contains("<td>" + name + "n</td>", mAdmin.Get("suppliers.aspx?all=1").Html);
-            Grid("NEW");
-            Grid("UPDATE", "name", name + "x", "phone", "3", "credit", "-5", "active", "True");
+            mAdmin.Grid("NEW");
+            mAdmin.Grid("UPDATE", "name", name + "x", "phone", "3", "credit", "-5", "active", "True");
             Assert.Null(Supplier("id", name + "x"));
 
-            Assert.DoesNotContain("<td>" + name + "</td>", Grid("DELETE|" + id));
+            Assert.DoesNotContain("<td>" + name + "</td>", mAdmin.Grid("DELETE|" + id));
             Assert.Null(Supplier("id", name));
             int active = (int)Supplier("id", name + "n");
-            Grid("DELETE|" + active);
+            mAdmin.Grid("DELETE|" + active);
             Assert.Equal(active, Supplier("id", name + "n"));
         }
 
@@ -127,14 +120,14 @@ namespace Frame.Tests
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(mAdmin.Post().Html, "&#39;NEW&#39;"));
 
             mAdmin.Get("supplier_base.aspx?all=1");
-            Assert.Contains("<td style=\"text-align:center;\">否</td>", Grid("EDIT|" + id).Replace("\n", ""));
-            Grid("UPDATE", "name", name, "phone", "5", "credit", "55", "active", "True");
+            Assert.Contains("<td style=\"text-align:center;\">否</td>", mAdmin.Grid("EDIT|" + id).Replace("\n", ""));
+            mAdmin.Grid("UPDATE", "name", name, "phone", "5", "credit", "55", "active", "True");
             Assert.Equal(55m, Supplier("credit", name));
             Assert.Contains(name, mAdmin.Get("supplier_base.aspx").Html);
-            Grid("NEW");
-            Grid("UPDATE", "name", name + "b", "phone", "4", "credit", "44", "active", "True");
+            mAdmin.Grid("NEW");
+            mAdmin.Grid("UPDATE", "name", name + "b", "phone", "4", "credit", "44", "active", "True");
             Assert.Equal(44m, Supplier("credit", name + "b"));
-            Grid("DELETE|" + id);
+            mAdmin.Grid("DELETE|" + id);
             Assert.Null(Supplier("id", name));
         }
     }

@@ -228,17 +228,7 @@ namespace SqlServerStandIn
                     result.Columns = Describe(stmt, count);
                     if (!mFmtOnly)
                     {
-                        int rc;
-                        while ((rc = raw.sqlite3_step(stmt)) == raw.SQLITE_ROW)
-                        {
-                            object[] row = new object[count];
-                            for (int i = 0; i < count; i++)
-                            {
-                                row[i] = Column(stmt, i);
-                            }
-                            result.Rows.Add(row);
-                        }
-                        Check(rc);
+                        Step(stmt, result.Rows.Add);
                     }
                     Values.FixKinds(result);
                     result.Count = result.Rows.Count;
@@ -301,21 +291,26 @@ namespace SqlServerStandIn
             using (stmt)
             {
                 Bind(stmt, parameters);
-                int rc;
-                while ((rc = raw.sqlite3_step(stmt)) == raw.SQLITE_ROW)
-                {
-                    if (onRow != null)
-                    {
-                        object[] row = new object[raw.sqlite3_column_count(stmt)];
-                        for (int i = 0; i < row.Length; i++)
-                        {
-                            row[i] = Column(stmt, i);
-                        }
-                        onRow(row);
-                    }
-                }
-                Check(rc);
+                Step(stmt, onRow ?? delegate { });
             }
+        }
+
+        /// <summary>
+        /// 执行到底，每一行交给onRow
+        /// </summary>
+        private void Step(sqlite3_stmt stmt, Action<object[]> onRow)
+        {
+            int rc;
+            while ((rc = raw.sqlite3_step(stmt)) == raw.SQLITE_ROW)
+            {
+                object[] row = new object[raw.sqlite3_column_count(stmt)];
+                for (int i = 0; i < row.Length; i++)
+                {
+                    row[i] = Column(stmt, i);
+                }
+                onRow(row);
+            }
+            Check(rc);
         }
 
         private static void Bind(sqlite3_stmt stmt, IDictionary<string, object> parameters)
