@@ -211,16 +211,8 @@ namespace SqlServerStandIn
                 return new StatementResult();
             }
 
-            string sql = TSql.ToSqlite(statement);
-            sqlite3_stmt stmt;
-            string tail;
-            if (raw.sqlite3_prepare_v2(mDb, sql, out stmt, out tail) != raw.SQLITE_OK)
+            using (sqlite3_stmt stmt = Prepare(TSql.ToSqlite(statement), parameters))
             {
-                throw new SqlFailure(raw.sqlite3_errmsg(mDb).utf8_to_string());
-            }
-            using (stmt)
-            {
-                Bind(stmt, parameters);
                 StatementResult result = new StatementResult { Command = command, Browse = Browse };
                 int count = raw.sqlite3_column_count(stmt);
                 if (count > 0)
@@ -282,17 +274,33 @@ namespace SqlServerStandIn
 
         private void Exec(string sql, IDictionary<string, object> parameters, Action<object[]> onRow = null)
         {
+            using (sqlite3_stmt stmt = Prepare(sql, parameters))
+            {
+                Step(stmt, onRow ?? delegate { });
+            }
+        }
+
+        /// <summary>
+        /// 编译一条SQLite语句并绑定参数
+        /// </summary>
+        private sqlite3_stmt Prepare(string sql, IDictionary<string, object> parameters)
+        {
             sqlite3_stmt stmt;
             string tail;
             if (raw.sqlite3_prepare_v2(mDb, sql, out stmt, out tail) != raw.SQLITE_OK)
             {
                 throw new SqlFailure(raw.sqlite3_errmsg(mDb).utf8_to_string());
             }
-            using (stmt)
+            try
             {
                 Bind(stmt, parameters);
-                Step(stmt, onRow ?? delegate { });
             }
+            catch
+            {
+                stmt.Dispose();
+                throw;
+            }
+            return stmt;
         }
 
         /// <summary>

@@ -242,11 +242,10 @@ namespace SqlServerStandIn
                 }
             }
 
-            string limit = null;
             for (int i = 0; i < tokens.Count; i++)
             {
-                // SELECT TOP (n) ... 改为 ... LIMIT n
-                if (tokens[i].Is("TOP") && limit == null)
+                // SELECT TOP (n) ... 改为 ... LIMIT n，写在这一层SELECT的末尾
+                if (tokens[i].Is("TOP"))
                 {
                     int j = NextWord(tokens, i);
                     if (j < 0)
@@ -254,6 +253,7 @@ namespace SqlServerStandIn
                         continue;
                     }
                     int end = j;
+                    string limit;
                     if (tokens[j].Text == "(")
                     {
                         end = Matching(tokens, j);
@@ -264,6 +264,19 @@ namespace SqlServerStandIn
                         limit = tokens[j].Text;
                     }
                     tokens.RemoveRange(i, end - i + 1);
+                    int close = i;
+                    for (int depth = 0; close < tokens.Count; close++)
+                    {
+                        if (tokens[close].Text == "(")
+                        {
+                            depth++;
+                        }
+                        else if (tokens[close].Text == ")" && depth-- == 0)
+                        {
+                            break;
+                        }
+                    }
+                    tokens.Insert(close, new Token(" LIMIT " + limit + " ", false, false));
                     i--;
                 }
                 // CONVERT(type, expr) 改为 CAST(expr AS type)
@@ -309,10 +322,6 @@ namespace SqlServerStandIn
             }
 
             string sql = Join(tokens);
-            if (limit != null)
-            {
-                sql += " LIMIT " + limit;
-            }
             if (Words(statement).Count > 1 && statement.Find(t => !t.IsSpace).Is("CREATE") && Words(statement)[1].Is("TABLE"))
             {
                 sql = Identity.Replace(sql, "$1 INTEGER PRIMARY KEY AUTOINCREMENT");
