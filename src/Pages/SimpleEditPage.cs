@@ -103,7 +103,7 @@ namespace Frame.Pages
         /// </summary>
         public void Refresh()
         {
-            // This overwrites the cached entities with current database values but does not add
+            // This overwrites the listed entities with current database values but does not add
             // rows inserted or remove rows deleted since the list was built.
             SInputDataSession.Refresh(RefreshMode.OverwriteCurrentValues, SInputDataTableList);
         }
