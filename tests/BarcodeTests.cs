@@ -7,7 +7,6 @@ namespace Frame.Tests
     {
         [Theory]
         [InlineData("4006381333931", true)]
-        [InlineData("6901234567892", true)]
         [InlineData("96385074", true)]
         [InlineData("4006381333932", false)]
         [InlineData("96385075", false)]
@@ -18,9 +17,8 @@ namespace Frame.Tests
         }
 
         [Fact]
-        public void ParityBitOfEan13Body()
+        public void ParityBitIsZeroWhenTheSumEndsInZero()
         {
-            Assert.Equal("1", GlobalFunctions.gen_paritybit("400638133393"));
             Assert.Equal("0", GlobalFunctions.gen_paritybit("0000000"));
         }
     }

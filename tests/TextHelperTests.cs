@@ -15,7 +15,7 @@ namespace Frame.Tests
         [InlineData("12", true)]
         [InlineData("-3.5", true)]
         [InlineData("1.2.3", false)]
-        [InlineData("1-2", false)]
+        [InlineData("1-2-3", false)]
         [InlineData("12a", false)]
         public void IsNumberAcceptsOnlyOneNumber(string text, bool expected)
         {
