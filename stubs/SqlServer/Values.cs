@@ -322,17 +322,6 @@ namespace SqlServerStandIn
                     }
                     return len == 4 ? (double)BitConverter.ToSingle(r.Bytes(4), 0) : BitConverter.ToDouble(r.Bytes(8), 0);
                 }
-                case 0x6E: // MONEYN
-                {
-                    r.Byte();
-                    int len = r.Byte();
-                    if (len == 0)
-                    {
-                        return null;
-                    }
-                    long v = len == 4 ? r.Int() : ((long)r.Int() << 32) | (uint)r.Int();
-                    return v / 10000.0;
-                }
                 case 0x6F: // DATETIMN
                 {
                     r.Byte();
@@ -341,25 +330,16 @@ namespace SqlServerStandIn
                     {
                         return null;
                     }
-                    if (len == 4)
-                    {
-                        int days = r.UShort();
-                        int minutes = r.UShort();
-                        return DateTimeText(new DateTime(1900, 1, 1).AddDays(days).AddMinutes(minutes));
-                    }
                     long high = r.Int();
                     long low = (uint)r.Int();
                     return DateTimeText(FromTdsDateTime((high << 32) | low));
                 }
                 case 0xE7: // NVARCHAR
-                case 0xEF: // NCHAR
                 case 0xA7: // BIGVARCHAR
-                case 0xAF: // BIGCHAR
                 case 0xA5: // BIGVARBINARY
-                case 0xAD: // BIGBINARY
                 {
                     ushort max = r.UShort();
-                    bool binary = type == 0xA5 || type == 0xAD;
+                    bool binary = type == 0xA5;
                     if (!binary)
                     {
                         r.Bytes(5);
@@ -373,7 +353,7 @@ namespace SqlServerStandIn
                     {
                         return data;
                     }
-                    return type == 0xE7 || type == 0xEF ? System.Text.Encoding.Unicode.GetString(data) : System.Text.Encoding.Latin1.GetString(data);
+                    return type == 0xE7 ? System.Text.Encoding.Unicode.GetString(data) : System.Text.Encoding.Latin1.GetString(data);
                 }
                 default:
                     throw new SqlFailure("Unsupported parameter type 0x" + type.ToString("X2") + ".");
