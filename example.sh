@@ -67,7 +67,10 @@ MONO_IOMAP=all fastcgi-mono-server4 "/applications=/:$ROOT/example/" "/socket=tc
 echo $! > "$RUN/fastcgi.pid"
 wait_port "$FASTCGI_PORT" fastcgi
 
+# The workers run as the user who starts the example, so the temp paths under run/example/ are
+# theirs wherever the clone lives (a private home included).
 cat > "$RUN/nginx.conf" <<CONF
+user $(id -un) $(id -gn);
 worker_processes 1;
 pid $RUN/nginx.pid;
 error_log $RUN/nginx-error.log;
