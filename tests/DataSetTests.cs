@@ -127,5 +127,25 @@ namespace Frame.Tests
             }
             Assert.Equal(1, Count("name = '" + name + "' and qty = 60"));
         }
+
+        [Fact]
+        public void RetrieveAndUpdateKeepToTheMainTableBesideOtherTables()
+        {
+            string name = AddGoods(2);
+            string sql = "select * from t_goods where name = '" + name + "' order by qty";
+
+            uDataSet named = new uDataSet(sql, "goods");
+            named.Tables.Add(new DataTable("extra"));
+            Assert.Equal(2, named.Retrieve());
+            named.Tables["goods"].Rows[0]["qty"] = 40;
+            Assert.Equal(0, named.Update());
+            Assert.Equal(1, Count("name = '" + name + "' and qty = 40"));
+
+            uDataSet unnamed = new uDataSet(sql);
+            unnamed.Tables.Add(new DataTable("extra"));
+            Assert.Equal(2, unnamed.Retrieve(sql));
+            Assert.Equal(2, unnamed.Tables.Count);
+            Assert.True(unnamed.Tables.Contains("extra"));
+        }
     }
 }

@@ -123,11 +123,11 @@ namespace Frame.Global
 
             QueryStringOld = pStrQueryString;
 
-            // With several tables only the main one is replaced; when the main table name is empty
-            // Remove gets an empty name.
+            // With several tables only the main one is replaced; without a main table name that is
+            // the first table.
             if (Tables.Count > 1)
             {
-                Tables.Remove(this._MainTableName);
+                Tables.Remove(string.IsNullOrEmpty(this._MainTableName) ? Tables[0].TableName : this._MainTableName);
             }
             else
             {
@@ -153,7 +153,7 @@ namespace Frame.Global
         {
             if (Tables.Count > 1)
             {
-                Tables.Remove(this._MainTableName);
+                Tables.Remove(string.IsNullOrEmpty(this._MainTableName) ? Tables[0].TableName : this._MainTableName);
             }
             else
             {
@@ -197,8 +197,8 @@ namespace Frame.Global
         /// <returns></returns>
         public int Update()
         {
-            // Updates always target the first table, whatever the main table name is.
-            string strtablename = this.Tables[0].TableName;
+            // Updates target the main table, or the first table when no main table name is set.
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
 
             if (GlobalSqlHelper.UpdateByDataSet(UpdateSql, strtablename, this))
             {
@@ -211,7 +211,7 @@ namespace Frame.Global
 
         public int Update(string pUpdateSql)
         {
-            string strtablename = this.Tables[0].TableName;
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
 
             if (GlobalSqlHelper.UpdateByDataSet(pUpdateSql, strtablename, this))
             {
@@ -222,16 +222,16 @@ namespace Frame.Global
 
         public int Update(SqlTransaction pTr)
         {
-            string strtablename = this.Tables[0].TableName;
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
             bool blnIsUpdate = GlobalSqlHelper.UpdateByDataSet(UpdateSql,
                                 strtablename,
                                 this, pTr.Connection, pTr);
-            return 0;
+            return blnIsUpdate ? 0 : -1;
         }
 
         public int Update(SqlConnection sqlconnect, SqlTransaction pTr)
         {
-            string strtablename = this.Tables[0].TableName;
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
             if (GlobalSqlHelper.UpdateByDataSet(UpdateSql,
                strtablename,
                this, sqlconnect, pTr))
@@ -243,7 +243,7 @@ namespace Frame.Global
 
         public int Update(string pUpdateSql, SqlConnection sqlconnect, SqlTransaction pTr)
         {
-            string strtablename = this.Tables[0].TableName;
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
             if (GlobalSqlHelper.UpdateByDataSet(pUpdateSql,
                strtablename,
                this, sqlconnect, pTr))
@@ -257,7 +257,7 @@ namespace Frame.Global
             SqlParameter[] pSqlParamerter,
             SqlConnection sqlconnect, SqlTransaction pTr)
         {
-            string strtablename = this.Tables[0].TableName;
+            string strtablename = string.IsNullOrEmpty(TheMainTableName) ? this.Tables[0].TableName : TheMainTableName;
             if (GlobalSqlHelper.UpdateByDataSet(pSqlSelect, strtablename, pSqlUpdate, pSqlParamerter,
                             this, sqlconnect, pTr))
             {
