@@ -99,7 +99,7 @@ namespace Frame.Tests
             Assert.True(GlobalSqlHelper.ExecuteProc("p_goods_add", rolledBack, new SqlParameter("@name", name), new SqlParameter("@price", 1m)));
             SqlConnection connection = rolledBack.Connection;
             GlobalSqlHelper.Rollback(rolledBack);
-            connection.Close();
+            Assert.Equal(ConnectionState.Closed, connection.State);
             Assert.Equal(0, GlobalSqlHelper.ExcuteSQLScalar(count));
 
             SqlTransaction saved = GlobalSqlHelper.BeginTransaction();
@@ -109,7 +109,7 @@ namespace Frame.Tests
             GlobalSqlHelper.Rollback(saved, "before_second");
             connection = saved.Connection;
             GlobalSqlHelper.Commit(saved);
-            connection.Close();
+            Assert.Equal(ConnectionState.Closed, connection.State);
             Assert.Equal(1, GlobalSqlHelper.ExcuteSQLScalar(count));
 
             using (SqlConnection own = GlobalSqlHelper.NewConnection())

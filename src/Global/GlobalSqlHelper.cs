@@ -44,8 +44,8 @@ namespace Frame.Global
         /// <returns>事务对象</returns>
         public static SqlTransaction BeginTransaction()
         {
-            // The connection opened here is reachable only through sqltrans.Connection, so the
-            // caller must close it after commit or rollback, or it stays checked out of the pool.
+            // The connection opened here is reachable only through sqltrans.Connection; Commit and
+            // Rollback close it when the transaction ends.
             SqlConnection Conn = new SqlConnection(GlobalRunParms.PubdataConncetionString);
             Conn.Open();
             SqlTransaction sqltrans = Conn.BeginTransaction();
@@ -57,7 +57,9 @@ namespace Frame.Global
         /// <param name="sqltrans">要提交的事务</param>
         public static void Commit(SqlTransaction sqltrans)
         {
+            SqlConnection conn = sqltrans.Connection;
             sqltrans.Commit();
+            conn.Close();
         }
         /// <summary>
         /// 回滚事务
@@ -65,7 +67,9 @@ namespace Frame.Global
         /// <param name="sqltrans">要回滚的事务</param>
         public static void Rollback(SqlTransaction sqltrans)
         {
+            SqlConnection conn = sqltrans.Connection;
             sqltrans.Rollback();
+            conn.Close();
         }
         /// <summary>
         /// 回滚到保存点
