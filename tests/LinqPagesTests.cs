@@ -101,7 +101,7 @@ namespace Frame.Tests
             Assert.Contains("alert(\"新增成功！\")", mAdmin.Post("Edit_name", name + "k", "Edit_phone", "6", "Edit_credit", "66", "SubmitBtn", "保存").Html);
             Assert.Equal(66m, Supplier("credit", name + "k"));
             mAdmin.Get("supplier_key.aspx");
-            Assert.Contains("alert(\"操作发生错误", mAdmin.Post("Edit_name", "", "Edit_phone", "6", "Edit_credit", "66", "SubmitBtn", "保存").Html);
+            Assert.Matches("alert\\(\"操作发生错误[^\"\n]*\"\\);location.href=\"suppliers.aspx\\?all=1\";", mAdmin.Post("Edit_name", "", "Edit_phone", "6", "Edit_credit", "66", "SubmitBtn", "保存").Html);
 
             string view = mAdmin.Get("supplier_view.aspx?id=" + id).Html;
             Assert.Contains("<span id=\"View_name\">" + name + "</span>", view);

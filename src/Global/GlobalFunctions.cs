@@ -370,16 +370,16 @@ namespace Frame.Global
 
         public static void AlertToUrl(string Msg,string url)
         {
-            Msg = "alert(\"" + Msg + "\");location.href=\"" + url + "\";";
+            Msg = "alert(\"" + HttpUtility.JavaScriptStringEncode(Msg) + "\");location.href=\"" + HttpUtility.JavaScriptStringEncode(url) + "\";";
             Page thisPage = (Page)(HttpContext.Current.Handler);
-            thisPage.ClientScript.RegisterStartupScript(typeof(string), "", Msg, true);
+            thisPage.ClientScript.RegisterStartupScript(typeof(string), Msg, Msg, true);
         }
 
         public static void Alert(string Msg)
         {
-            Msg = "alert(\"" + Msg + "\");";
+            Msg = "alert(\"" + HttpUtility.JavaScriptStringEncode(Msg) + "\");";
             Page thisPage = (Page)(HttpContext.Current.Handler);
-            thisPage.ClientScript.RegisterStartupScript(typeof(string), "", Msg, true);
+            thisPage.ClientScript.RegisterStartupScript(typeof(string), Msg, Msg, true);
         }
         
 
