@@ -70,7 +70,7 @@ namespace Frame.Global
         */
         public static string f_GetToken(ref string pStr, string pStrToken)
         {
-            int indexint = pStr.IndexOf(pStrToken);
+            int indexint = pStr.IndexOf(pStrToken, StringComparison.OrdinalIgnoreCase);
             int j = pStrToken.Length;
             int k = pStr.Length;
             if (indexint > 0)
@@ -237,7 +237,7 @@ namespace Frame.Global
                 return sSqlString;
             }
             string s;
-            string tsSqlString = sSqlString.ToLower();
+            string tsSqlString = sSqlString;
             string s0 = tsSqlString;
             s = f_GetToken(ref s0, "order by");
             string s1 = s;
