@@ -389,7 +389,7 @@ namespace Frame.Global
             TheGridView.SettingsText.CommandClearFilter = "清除筛选条件";
             TheGridView.SettingsText.CommandDelete = "删除";
             TheGridView.SettingsText.CommandEdit = "修改";
-            TheGridView.SettingsText.CommandNew = "行政";
+            TheGridView.SettingsText.CommandNew = "新增";
             TheGridView.SettingsText.CommandSelect = "选择";
             TheGridView.SettingsText.CommandUpdate = "更新";
             TheGridView.SettingsText.ConfirmDelete = "确实要进行删除？";
