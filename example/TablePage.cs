@@ -6,7 +6,7 @@ using Frame.Pages;
 namespace Example
 {
     /// <summary>
-    /// 列出一个查询结果的页面；被重定向时不查询
+    /// 列出一个查询结果的页面
     /// </summary>
     public abstract class TablePage : BasePage
     {
@@ -17,10 +17,6 @@ namespace Example
         protected override void Page_Load(object sender, EventArgs e)
         {
             base.Page_Load(sender, e);
-            if (Response.RedirectLocation != null)
-            {
-                return;
-            }
             Rows.DataSource = GlobalSqlHelper.ExecuteSQLToDataTable(Sql);
             Rows.DataBind();
         }

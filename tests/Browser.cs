@@ -19,8 +19,8 @@ namespace Frame.Tests
 
         private readonly CookieContainer mCookies = new CookieContainer();
 
-        public Uri Address { get; private set; }
-        public string Html { get; private set; }
+        public Uri Address { get; set; }
+        public string Html { get; set; }
         public WebHeaderCollection Headers { get; private set; }
         public byte[] Body { get; private set; }
 

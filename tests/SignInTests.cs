@@ -73,6 +73,19 @@ namespace Frame.Tests
         }
 
         [Fact]
+        public void PostbackAfterTheSessionEndedRunsNoHandler()
+        {
+            string name = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            GlobalSqlHelper.ExcuteSQLScalar("insert into ex_goods (id, name, qty) values (903, @name, 5)", new SqlParameter("@name", name));
+            Browser admin = new Browser().SignIn("admin", "admin123").Get("input.aspx");
+            Browser expired = new Browser { Address = admin.Address, Html = admin.Grid("EDIT|903") };
+            expired.Grid("UPDATE", "name", name, "kind", "1", "price", "1", "qty", "8");
+            Assert.EndsWith("/login.aspx", expired.Address.AbsolutePath);
+            Assert.Equal(5, GlobalSqlHelper.ExcuteSQLScalar("select qty from ex_goods where id = 903"));
+            GlobalSqlHelper.ExecuteSQL("delete from ex_goods where id = 903");
+        }
+
+        [Fact]
         public void ExceptionInTheCheckGoesToTheErrorPage()
         {
             string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -44,7 +44,7 @@ namespace Frame.Pages
                 {
                     if (!this.GlobalIsLogin)
                     {
-                        Response.Redirect(GlobalRunParms.LoginPagePath, false);
+                        Response.Redirect(GlobalRunParms.LoginPagePath);
                     }
                     else
                     {
@@ -53,7 +53,7 @@ namespace Frame.Pages
                             if (this.ActionID == "-1")
                             {
                                 Session["errorDetail"] = "您没有使用此功能的权限！";
-                                Response.Redirect(GlobalRunParms.ErrorPagePath, false);
+                                Response.Redirect(GlobalRunParms.ErrorPagePath);
                             }
                             else if (this.ActionID == "-2")
                             {
@@ -64,12 +64,16 @@ namespace Frame.Pages
                                 if (!this.GlobalIsActionAllow)
                                 {
                                     Session["errorDetail"] = "您没有使用此功能的权限！";
-                                    Response.Redirect(GlobalRunParms.ErrorPagePath, false);
+                                    Response.Redirect(GlobalRunParms.ErrorPagePath);
                                 }
                             }
                         }
                     }
                 }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
