@@ -46,6 +46,18 @@ namespace Frame.Tests
             }
         }
 
+        [Fact]
+        public void PostbackQueriesAgainWhenTheSessionHoldsNoResult()
+        {
+            foreach (string page in new[] { "query.aspx", "query.aspx?cache=1" })
+            {
+                Browser other = new Browser().SignIn("admin", "admin123");
+                other.Address = mAdmin.Get(page).Address;
+                other.Html = mAdmin.Html;
+                Assert.Contains("<td>苹果</td>", other.Post().Html);
+            }
+        }
+
         [Theory]
         [InlineData("xls", "application/ms-excel", "attachment; filename=goods.xls", "<td>苹果</td><td>食品</td>", "</html>")]
         [InlineData("global-rtf", "text/enriched", "attachment; filename=goods.rtf", @"\intbl \u-32007?\u26524?\cell", "}")]

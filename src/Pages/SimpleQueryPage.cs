@@ -136,22 +136,22 @@ namespace Frame.Pages
                 else
                 {
                     // This branch assigns the session value back to itself; if the entry was
-                    // cleared, the assignment stores null and the later Tables access throws a
-                    // NullReferenceException.
-                    SQueryDateSet = Session[SQuerySessionName] as Frame.Global.uDataSet;
+                    // cleared, for instance with an expired session, the query runs again.
+                    SQueryDateSet = Session[SQuerySessionName] as Frame.Global.uDataSet ?? new Frame.Global.uDataSet(SQuerySQLString, SQueryTableName, SQuerySQLParams);
                 }
             }
             else
             {
                 // Without cache mode, every first load queries again, and postbacks reuse the
-                // session copy so that grid callbacks work on the same rows.
+                // session copy so that grid callbacks work on the same rows, or query again when the
+                // session has none.
                 if (IsPostBack == false)
                 {
                     SQueryDateSet = new Frame.Global.uDataSet(SQuerySQLString, SQueryTableName, SQuerySQLParams);
                 }
                 else
                 {
-                    SQueryDateSet = Session[SQuerySessionName] as Frame.Global.uDataSet;
+                    SQueryDateSet = Session[SQuerySessionName] as Frame.Global.uDataSet ?? new Frame.Global.uDataSet(SQuerySQLString, SQueryTableName, SQuerySQLParams);
                 }
 
             }
