@@ -33,6 +33,11 @@ namespace Frame.Tests
             mAdmin.Grid("NEW");
             Assert.DoesNotContain(name + "x", mAdmin.Grid("UPDATE", "name", name + "x", "kind", "1", "price", "1", "qty", "-1"));
             Assert.Null(Goods("id", name + "x"));
+
+            mAdmin.Grid("NEW");
+            mAdmin.Grid("UPDATE", "name", "", "kind", "1", "price", "1", "qty", "1");
+            mAdmin.Grid("EDIT|" + (maxId + 1));
+            Assert.Contains("<td>" + name + "</td><td style=\"text-align:center;\">文具</td><td>3.50</td><td>8</td>", mAdmin.Grid("UPDATE", "name", name, "kind", "2", "price", "3.5", "qty", "8"));
         }
 
         [Fact]

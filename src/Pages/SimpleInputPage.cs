@@ -444,6 +444,7 @@ namespace Frame.Pages
 
                             // The counter and the new row are written on the same connection and
                             // transaction so both commit or both roll back.
+                            // A failed write goes to the catch below, which rolls both back.
                             if (newuds.Update(_uca.SqlConn, _uca.SqlTran) == 0)
                             {
                                 if (this.mQueryDs.Update(this.SInputUpdateQuerySqlString, _uca.SqlConn, _uca.SqlTran) == 0)
@@ -452,19 +453,25 @@ namespace Frame.Pages
                                 }
                                 else
                                 {
-                                    _uca.Rollback();
+                                    throw new Exception("新增失败！");
                                 }
                             }
                             else
                             {
-                                _uca.Rollback();
+                                throw new Exception("新增失败！");
                             }
+                        }
+                        else
+                        {
+                            throw new Exception("新增失败！");
                         }
                     }
                     catch (Exception err)
                     {
-                        // Any exception undoes the transaction before it is rethrown.
+                        // Any exception undoes the transaction and drops the unsaved row before it
+                        // is rethrown.
                         _uca.Rollback();
+                        this.mQueryDs.RejectChanges();
                         throw err;
                     }
 
