@@ -48,7 +48,7 @@ namespace Frame.Tests
             Assert.Equal(150m, Supplier("credit", name));
 
             mAdmin.Grid("NEW");
-            mAdmin.Grid("UPDATE", "name", name + "n", "phone", "3", "credit", "10", "active", "True");
+            Assert.Contains("<td>" + name + "n</td>", mAdmin.Grid("UPDATE", "name", name + "n", "phone", "3", "credit", "10", "active", "True"));
             Assert.Equal(10m, Supplier("credit", name + "n"));
             Assert.Contains("<td>" + name + "n</td>", mAdmin.Get("suppliers.aspx?all=1").Html);
             mAdmin.Grid("NEW");

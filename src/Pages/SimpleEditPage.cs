@@ -329,8 +329,8 @@ namespace Frame.Pages
                     PropertyInfo property = s.GetType().GetProperty(enumerators.Key.ToString());
                     property.SetValue(s, enumerators.Value, null);
                 }
-                // The new entity is inserted through the table but not added to this request's
-                // list, so it appears when the list is read again on the next load.
+                // The new entity is inserted through the table and, once saved, joins this
+                // request's list so the requery shows it.
                 SInputDataSession.GetTable<T>().InsertOnSubmit(s);
                 try
                 {
@@ -340,6 +340,7 @@ namespace Frame.Pages
                 {
                     throw ex;
                 }
+                SInputDataTableList.Add(s);
                 SInputReQuery();
                 gridView.CancelEdit();
                 e.Cancel = true;
