@@ -15,7 +15,7 @@ namespace Example
 
         protected override string QueryCommandString
         {
-            get { return "select name, phone, credit from ex_suppliers where id = @id"; }
+            get { return "select * from ex_suppliers where id = @id"; }
         }
 
         protected override SqlParameter[] QueryParameters

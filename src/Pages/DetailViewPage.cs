@@ -44,7 +44,10 @@ namespace Frame.Pages
                     for (int i = 0; i < rdr.FieldCount; i++)
                     {
                         ASPxLabel label = (ASPxLabel)(Detailpanel.FindControl(string.Format("View_{0}", rdr.GetName(i))));
-                        label.Text = rdr.GetValue(i).ToString();
+                        if (label != null)
+                        {
+                            label.Text = rdr.GetValue(i).ToString();
+                        }
                     }
                 }
                 rdr.Close();
