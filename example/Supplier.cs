@@ -1,3 +1,4 @@
+using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using Frame.Global;
@@ -24,6 +25,9 @@ namespace Example
 
         [Column]
         public bool active { get; set; }
+
+        [Column]
+        public DateTime? since { get; set; }
     }
 
     /// <summary>

@@ -48,7 +48,8 @@ CREATE TABLE ex_suppliers (
     name nvarchar(50) NOT NULL,
     phone nvarchar(20) NULL,
     credit decimal(10,2) NOT NULL,
-    active bit NOT NULL
+    active bit NOT NULL,
+    since datetime NULL
 )
 GO
 INSERT INTO ex_suppliers (name, phone, credit, active) VALUES ('华联超市', '010-1111', 5000.00, 1)

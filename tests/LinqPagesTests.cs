@@ -82,8 +82,9 @@ namespace Frame.Tests
             Assert.Contains("value=\"华联超市\"", mAdmin.Html);
 
             mAdmin.Get("supplier_new.aspx");
-            Assert.Contains("alert(\"新增成功！\")", mAdmin.Post("Edit_name", name + "new", "Edit_phone", "8", "Edit_credit", "12", "SubmitBtn", "保存").Html);
+            Assert.Contains("alert(\"新增成功！\")", mAdmin.Post("Edit_name", name + "new", "Edit_phone", "8", "Edit_credit", "12", "Edit_since", "2026-12-01", "SubmitBtn", "保存").Html);
             Assert.Equal(12m, Supplier("credit", name + "new"));
+            Assert.Equal(new DateTime(2026, 12, 1), Supplier("since", name + "new"));
         }
 
         [Fact]
@@ -94,8 +95,9 @@ namespace Frame.Tests
             mAdmin.Get("supplier_key.aspx?KeyID=" + id);
             Assert.Contains("value=\"" + name + "\"", mAdmin.Html);
             Assert.Contains("alert(\"修改成功！\");location.href=\"suppliers.aspx?all=1\";",
-                mAdmin.Post("Edit_name", name, "Edit_phone", "7", "Edit_credit", "77", "SubmitBtn", "保存").Html);
+                mAdmin.Post("Edit_name", name, "Edit_phone", "7", "Edit_credit", "77", "Edit_since", "", "SubmitBtn", "保存").Html);
             Assert.Equal(77m, Supplier("credit", name));
+            Assert.Equal(DBNull.Value, Supplier("since", name));
 
             mAdmin.Get("supplier_key.aspx");
             Assert.Contains("alert(\"新增成功！\")", mAdmin.Post("Edit_name", name + "k", "Edit_phone", "6", "Edit_credit", "66", "SubmitBtn", "保存").Html);

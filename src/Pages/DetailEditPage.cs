@@ -143,10 +143,16 @@ namespace Frame.Pages
                     {
                         p.SetValue(Model, Convert.ToDateTime(e.Value), null);
                     }
+                    else if (Nullable.GetUnderlyingType(p.PropertyType) != null)
+                    {
+                        // A nullable property keeps an empty editor's null and takes any other
+                        // value in its underlying type.
+                        p.SetValue(Model, e.Value == null ? null : Convert.ChangeType(e.Value, Nullable.GetUnderlyingType(p.PropertyType)), null);
+                    }
                     else
                     {
-                        // Other types, including nullable ones and string, receive the editor
-                        // value as is, so SetValue throws if its runtime type does not match.
+                        // Other types, string among them, receive the editor value as is, so
+                        // SetValue throws if its runtime type does not match.
                         p.SetValue(Model, e.Value, null);
                     }
                 }

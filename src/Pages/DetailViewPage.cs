@@ -123,7 +123,11 @@ namespace Frame.Pages
                  if (page.IsPostBack || page.IsCallback)
                  {
                      object o;
-                     if (pi.PropertyType == typeof(int) || pi.PropertyType == typeof(int?))
+                     if (edit.Value == null && Nullable.GetUnderlyingType(pi.PropertyType) != null)
+                     {
+                         o = null;
+                     }
+                     else if (pi.PropertyType == typeof(int) || pi.PropertyType == typeof(int?))
                      {
                          o= Convert.ToInt32(edit.Value);
                      }
