@@ -51,14 +51,14 @@ namespace Frame.Global
         public static bool IsNumber(string strNumber)
         {
             Regex notNumberReg = new Regex(@"[^0-9.-]");
-            Regex regex53 = new Regex(@"[0-9]*[.][0-9]*[.][0-9]*");
-            Regex regex54 = new Regex(@"[0-9]*[-][0-9]*[-][0-9]*");
+            Regex twoPointReg = new Regex(@"[0-9]*[.][0-9]*[.][0-9]*");
+            Regex twoMinusReg = new Regex(@"[0-9]*[-][0-9]*[-][0-9]*");
             string neg = @"^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
             string reallyPoint = @"^([-]|[0-9])[0-9]*$";
             Regex realNumberReg = new Regex("(" + neg + ")|(" + reallyPoint + ")");
 
 
-            return ((!notNumberReg.IsMatch(strNumber)) && (!regex53.IsMatch(strNumber)) && (!regex54.IsMatch(strNumber)) && realNumberReg.IsMatch(strNumber));
+            return ((!notNumberReg.IsMatch(strNumber)) && (!twoPointReg.IsMatch(strNumber)) && (!twoMinusReg.IsMatch(strNumber)) && realNumberReg.IsMatch(strNumber));
         }
 
         /*
