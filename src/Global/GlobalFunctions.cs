@@ -237,8 +237,7 @@ namespace Frame.Global
                 return sSqlString;
             }
             string s;
-            string tsSqlString = sSqlString;
-            string s0 = tsSqlString;
+            string s0 = sSqlString;
             s = f_GetToken(ref s0, "order by");
             string s1 = s;
             s = f_GetToken(ref s1, "group by");
@@ -329,9 +328,8 @@ namespace Frame.Global
         public static void InitComboBoxColumn(GridViewColumn Column, string TableName, string TextField, string ValueField)
         {
             GridViewDataComboBoxColumn combox = Column as GridViewDataComboBoxColumn;
-            DataTable dt = new DataTable();
 
-            dt = GlobalSqlHelper.ExecuteSQLToDataTable(string.Format("select {0},{1} from {2}", TextField, ValueField, TableName));
+            DataTable dt = GlobalSqlHelper.ExecuteSQLToDataTable(string.Format("select {0},{1} from {2}", TextField, ValueField, TableName));
 
             foreach (DataRow dr in dt.Rows)
             {
@@ -358,9 +356,7 @@ namespace Frame.Global
 
         public static void InitComboBox(ASPxComboBox combobox, string TableName, string TextField, string ValueField)
         {
-            DataTable dt = new DataTable();
-
-            dt = GlobalSqlHelper.ExecuteSQLToDataTable(string.Format("select {0},{1} from {2}",TextField, ValueField, TableName));
+            DataTable dt = GlobalSqlHelper.ExecuteSQLToDataTable(string.Format("select {0},{1} from {2}",TextField, ValueField, TableName));
 
             foreach (DataRow dr in dt.Rows)
             {

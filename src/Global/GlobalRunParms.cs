@@ -69,7 +69,7 @@ namespace Frame.Global
                 {
                     // The query returns a null value when sm_sysinfo has no 'systemname' row, so
                     // ToString throws and the catch below runs.
-                    return CssSQLHelper.CssExecuteScalar(PubdataConncetionString, System.Data.CommandType.Text, sql, (SqlParameter[])null).ToString();
+                    return CssSQLHelper.CssExecuteScalar(PubdataConncetionString, System.Data.CommandType.Text, sql, null).ToString();
                 }
                 catch
                 {
@@ -91,7 +91,7 @@ namespace Frame.Global
                 {
                     // Each read is a database round trip, and MainPagePath and ErrorPagePath
                     // trigger it too.
-                    return CssSQLHelper.CssExecuteScalar(PubdataConncetionString, System.Data.CommandType.Text, sql, (SqlParameter[])null).ToString();
+                    return CssSQLHelper.CssExecuteScalar(PubdataConncetionString, System.Data.CommandType.Text, sql, null).ToString();
                 }
                 catch
                 {

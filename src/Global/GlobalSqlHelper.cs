@@ -210,7 +210,7 @@ namespace Frame.Global
         {
             try
             {
-                return CssSQLHelper.CssExecuteQueryToDataTable(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, (SqlParameter[])null);
+                return CssSQLHelper.CssExecuteQueryToDataTable(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, null);
             }
             catch (Exception ex)
             {
@@ -228,7 +228,7 @@ namespace Frame.Global
         {
             try
             {
-                DataTable dt = CssSQLHelper.CssExecuteQueryToDataTable(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, (SqlParameter[])null);
+                DataTable dt = CssSQLHelper.CssExecuteQueryToDataTable(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, null);
                 // The name is set after the query, so it applies only if the query succeeds.
                 dt.TableName = TableName;
                 return dt;
@@ -358,7 +358,7 @@ namespace Frame.Global
 
             // Scalar calls have no try/catch; a null result (no rows) is passed back as null to
             // the caller.
-            return CssSQLHelper.CssExecuteScalar(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, (SqlParameter[])null);
+            return CssSQLHelper.CssExecuteScalar(GlobalRunParms.PubdataConncetionString, CommandType.Text, sqlstr, null);
 
         }
 

@@ -357,8 +357,6 @@ namespace Frame.Pages
         {
             if (gridView_BeforeRowDeleting(e))
             {
-                // The result stored in index is not read later in this method.
-                int index = gridView.FindVisibleIndexByKeyValue(e.Keys[gridView.KeyFieldName]);
                 e.Cancel = true;
 
                 // Here the key is read from e.Values, not e.Keys, so the grid must also include

@@ -515,15 +515,11 @@ namespace Frame.Pages
             {
                 // Cancelled because the row is removed from the data set and saved here, not by
                 // the grid.
-                int idx = this.gridView.FindVisibleIndexByKeyValue(e.Keys[this.gridView.KeyFieldName]);
                 e.Cancel = true;
                 //获取要删除的数据行
                 DataRow drd = mQueryDs.Tables[0].Rows.Find(e.Keys[this.gridView.KeyFieldName]);
                 //删除
                 drd.Delete();
-
-                DataTable myNonExisted = new DataTable();
-
 
                 //更新操作
                 try

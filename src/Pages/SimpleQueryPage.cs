@@ -219,8 +219,7 @@ namespace Frame.Pages
             string TextField, string ValueField)
         {
             GridViewDataComboBoxColumn gc = gridView.Columns[ColumnName] as GridViewDataComboBoxColumn;
-            DataTable dt = new DataTable();
-            dt = GlobalSqlHelper.ExecuteSQLToDataTable(strsql);
+            DataTable dt = GlobalSqlHelper.ExecuteSQLToDataTable(strsql);
             foreach (DataRow dr in dt.Rows)
             {
                 // If ColumnName is not a combo box column, gc is null and the first row throws;
@@ -352,8 +351,7 @@ namespace Frame.Pages
         protected void SQueryPolutateComboBox(ASPxComboBox combobox, string strsql, string TextField,
             string ValueField)
         {
-            DataTable dt = new DataTable();
-            dt = GlobalSqlHelper.ExecuteSQLToDataTable(strsql);
+            DataTable dt = GlobalSqlHelper.ExecuteSQLToDataTable(strsql);
             foreach (DataRow dr in dt.Rows)
             {
                 combobox.Items.Add(new ListEditItem(dr[TextField].ToString(), dr[ValueField].ToString()));

@@ -401,14 +401,6 @@ namespace DevExpress.Web.ASPxGridView
 
         #region 数据
         /// <summary>
-        /// 按键值找到行的可见序号，没有时为-1
-        /// </summary>
-        public int FindVisibleIndexByKeyValue(object keyValue)
-        {
-            return mRows.FindIndex(r => KeyText(r) == Convert.ToString(keyValue));
-        }
-
-        /// <summary>
         /// 记下绑定的行与字段
         /// </summary>
         protected override void PerformDataBinding(IEnumerable data)
